@@ -161,7 +161,7 @@ namespace Assets.Scripts.Synonia.Grid
             // by default).
             if (ResourceManager.Instance.CurrentGameMode != GameMode.sec60 && ResourceManager.Instance.CurrentGameMode != GameMode.sec120)
             {
-                if (isNeedGenerateLetter && ResourceManager.Instance.DailyQuest.State == DailyQuest.DailyQuestState.in_process)
+                if (isNeedGenerateLetter && ResourceManager.Instance.DailyQuest.State == DailyQuestState.in_process)
                 {
                     if (Random.Range(0, SpawnRateLetters) == 0)
                         gridItem.Letter = ResourceManager.Instance.DailyQuest.CurrentLetter;

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Synonia.GUI
+{
+    public interface IDialoisPanelEvents
+    {
+    }
+}

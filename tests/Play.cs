@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Start;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Starts the game as the program does, on a fresh saved game unless one is given.
+    /// </summary>
+    public static class Play
+    {
+        public static string NewPrefs()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "lines2k-test-" + System.Guid.NewGuid() + ".prefs");
+            return path;
+        }
+
+        public static Host Launch(string prefs = null)
+        {
+            Debug.Output = TextWriter.Null;
+            Debug.Errors.Clear();
+            Random.InitState(7);
+            return Host.Launch(prefs ?? NewPrefs());
+        }
+
+        /// <summary>
+        /// A saved game past the tutorial whose board is given row by row from the top, e.g.
+        /// "2 4 / 8 16"; then the program starts on it, as a player's later launch does.
+        /// </summary>
+        public static string SavedGame(string rows, string mode = "m5x5", params (string key, object value)[] extra)
+        {
+            var lines = rows.Split('/').Select(row => row.Trim().Split(' ')).ToArray();
+            var board = new List<string>();
+            for (int y = 0; y < lines.Length; y++)
+                for (int x = 0; x < lines[y].Length; x++)
+                {
+                    var cell = lines[lines.Length - 1 - y][x];
+                    var number = cell.TrimEnd('*');
+                    board.Add("Desk" + x + "_" + y + "|" + number + ";DeskStar" + x + "_" + y + "|" + (cell.EndsWith("*") ? "1" : "0") + ";DeskLetter" + x + "_" + y + "|-;");
+                }
+            board.Add("IsGameOver|0;");
+            var prefs = NewPrefs();
+            Debug.Output = TextWriter.Null;
+            EngineHost.Reset();
+            PlayerPrefs.FilePath = prefs;
+            PlayerPrefs.SetInt("StartCount", 1);
+            PlayerPrefs.SetInt("CurrentGameMode", (int)System.Enum.Parse<net.priririx.lines2k.GameMode>(mode));
+            PlayerPrefs.SetString("GridValues_0", string.Concat(board));
+            foreach (var (key, value) in extra)
+            {
+                if (value is int number)
+                    PlayerPrefs.SetInt(key, number);
+                else
+                    PlayerPrefs.SetString(key, value.ToString());
+            }
+            PlayerPrefs.Save();
+            return prefs;
+        }
+
+        /// <summary>
+        /// Launches a saved game and continues it from the welcome-back popup.
+        /// </summary>
+        public static Host Continue(string prefs)
+        {
+            var host = Launch(prefs);
+            host.Run("wait 7");
+            host.Run("tap WelcomeContinue");
+            return host;
+        }
+
+        public static string Board(Host host)
+        {
+            var grid = host.ActiveGrid();
+            var rows = new List<string>();
+            for (int y = grid.GridItems.GetLength(1) - 1; y >= 0; y--)
+                rows.Add(string.Join(" ", Enumerable.Range(0, grid.GridItems.GetLength(0)).Select(x => Host.Dot(grid.GridItems[x, y]))));
+            return string.Join(" / ", rows);
+        }
+    }
+}
