@@ -156,19 +156,36 @@ namespace Start
         }
 
         /// <summary>
-        /// The buttons that can be tapped, by name; a repeated name gets #2, #3, ...
+        /// The buttons on the screen that a touch reaches, by name; a repeated name gets #2, #3, ...
+        /// A window, a popup or a dimmed background covers what is drawn before it.
         /// </summary>
         public List<KeyValuePair<string, Button>> Buttons()
         {
+            var buttons = new List<Button>();
+            Collect(Scene.Canvas.transform, buttons);
             var result = new List<KeyValuePair<string, Button>>();
-            foreach (var button in UnityEngine.Object.FindObjectsOfType<Button>())
+            foreach (var button in buttons)
             {
-                if (!button.interactable)
-                    continue;
                 int count = result.Count(pair => pair.Value.name == button.name);
                 result.Add(new KeyValuePair<string, Button>(count == 0 ? button.name : button.name + "#" + (count + 1), button));
             }
             return result;
+        }
+
+        private static void Collect(Transform parent, List<Button> buttons)
+        {
+            for (int i = 0; i < parent.childCount; i++)
+            {
+                var child = parent.GetChild(i);
+                if (!child.gameObject.activeSelf)
+                    continue;
+                if (child.GetComponent<UIWindow>() != null || child.name.StartsWith("bgFade") || child.name == "TutorialUI" || child.name == "DeveloperTools")
+                    buttons.Clear();
+                var button = child.GetComponent<Button>();
+                if (button != null)
+                    buttons.Add(button);
+                Collect(child, buttons);
+            }
         }
 
         /// <summary>
@@ -216,7 +233,7 @@ namespace Start
                 text.AppendLine("HUD: " + Texts(hud.gameObject));
             foreach (var window in OpenWindows())
                 text.AppendLine("[" + window.name + "] " + Texts(window));
-            text.Append("Buttons: " + string.Join(" ", Buttons().Select(pair => pair.Key)));
+            text.Append("Buttons: " + string.Join(" ", Buttons().Where(pair => pair.Value.interactable).Select(pair => pair.Key)));
             return text.ToString();
         }
 

@@ -51,6 +51,8 @@ namespace Tests
             PlayerPrefs.SetInt("StartCount", 1);
             PlayerPrefs.SetInt("CurrentGameMode", (int)System.Enum.Parse<net.priririx.lines2k.GameMode>(mode));
             PlayerPrefs.SetString("GridValues_0", string.Concat(board));
+            // The gift waits, so that it does not open after each welcome back.
+            PlayerPrefs.SetString("Gift_NextTime", (net.priririx.lines2k.Helpers.GetCurrentUnixTimestamp() + 3600).ToString());
             foreach (var (key, value) in extra)
             {
                 if (value is int number)

@@ -120,9 +120,12 @@ namespace net.priririx.lines2k
             set { PlayerPrefs.SetInt("StartCount", value); }
         }
 
+        /// <summary>
+        /// A game ended at its game over, or whose saved board can no longer be played on.
+        /// </summary>
         public bool IsFinishedGame
         {
-            get { return PlayerPrefs.GetInt("IsFinishedGame", 0) == 1; }
+            get { return PlayerPrefs.GetInt("IsFinishedGame", 0) == 1 || Assets.Scripts.Synonia.Grid.Grid.CheckGameOver(CurrentGameMode, GridValues_0); }
             set { PlayerPrefs.SetInt("IsFinishedGame", value ? 1 : 0); }
         }
 
