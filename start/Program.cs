@@ -157,7 +157,7 @@ namespace Start
 
         /// <summary>
         /// The buttons on the screen that a touch reaches, by name; a repeated name gets #2, #3, ...
-        /// A window, a popup or a dimmed background covers what is drawn before it.
+        /// A window or a popup covers what is drawn before it.
         /// </summary>
         public List<KeyValuePair<string, Button>> Buttons()
         {
@@ -179,7 +179,7 @@ namespace Start
                 var child = parent.GetChild(i);
                 if (!child.gameObject.activeSelf)
                     continue;
-                if (child.GetComponent<UIWindow>() != null || child.name.StartsWith("bgFade") || child.name == "TutorialUI" || child.name == "DeveloperTools")
+                if (child.GetComponent<UIWindow>() != null || child.name == "TutorialUI" || child.name == "DeveloperTools")
                     buttons.Clear();
                 var button = child.GetComponent<Button>();
                 if (button != null)
@@ -248,15 +248,15 @@ namespace Start
         }
 
         /// <summary>
-        /// The texts shown inside a panel, in order.
+        /// The texts shown inside a panel, in order; a faded-out or shrunk text is not shown.
         /// </summary>
         public static string Texts(GameObject panel)
         {
             var texts = new List<string>();
-            foreach (var component in panel.GetComponentsInChildren<Component>())
+            foreach (var graphic in panel.GetComponentsInChildren<Graphic>())
             {
-                string value = component is Text label ? label.text : component is TMP_Text tmp ? tmp.text : null;
-                if (!string.IsNullOrEmpty(value) && component.gameObject.activeInHierarchy)
+                string value = graphic is Text label ? label.text : graphic is TMP_Text tmp ? tmp.text : null;
+                if (!string.IsNullOrEmpty(value) && graphic.color.a > 0.01f && graphic.transform.localScale.x > 0.01f)
                     texts.Add(value.Replace("\n", " "));
             }
             return string.Join(" | ", texts);
