@@ -75,6 +75,23 @@ namespace Tests
             return host;
         }
 
+        /// <summary>
+        /// A drag over the first two equal neighbours of the board, as "drag x,y x,y".
+        /// </summary>
+        public static string DragPair(Host host)
+        {
+            var items = host.ActiveGrid().GridItems;
+            for (int x = 0; x < items.GetLength(0); x++)
+                for (int y = 0; y < items.GetLength(1); y++)
+                {
+                    if (x + 1 < items.GetLength(0) && items[x, y].Number == items[x + 1, y].Number)
+                        return "drag " + x + "," + y + " " + (x + 1) + "," + y;
+                    if (y + 1 < items.GetLength(1) && items[x, y].Number == items[x, y + 1].Number)
+                        return "drag " + x + "," + y + " " + x + "," + (y + 1);
+                }
+            return null;
+        }
+
         public static string Board(Host host)
         {
             var grid = host.ActiveGrid();
