@@ -208,7 +208,7 @@ namespace Start
             var selected = Btn("SkinSelected", cellObject, cell.AlreadySelectedSkin);
             var use = Btn("SkinUse", cellObject, cell.SelectSkin);
             var buy = Btn("SkinBuy", cellObject, cell.BuySkin);
-            var sticker = UiObj("NewSkinSticker", cellObject);
+            var sticker = UiObj("NewSkinSticker", cellObject, false);
             Label("SText New", sticker);
             Set(cell, "title", Label("Title", cellObject));
             Set(cell, "background", Ui<Image>("Background", cellObject));
