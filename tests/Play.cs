@@ -51,7 +51,8 @@ namespace Tests
             PlayerPrefs.SetInt("StartCount", 1);
             PlayerPrefs.SetInt("CurrentGameMode", (int)System.Enum.Parse<net.priririx.lines2k.GameMode>(mode));
             PlayerPrefs.SetString("GridValues_0", string.Concat(board));
-            // The gift waits, so that it does not open after each welcome back.
+            // The gift waits and the first mission was seen, so that neither opens at welcome back.
+            PlayerPrefs.SetInt("SHOW_MISSION_POPUP_AFTER_UPDATE", 0);
             PlayerPrefs.SetString("Gift_NextTime", (net.priririx.lines2k.Helpers.GetCurrentUnixTimestamp() + 3600).ToString());
             foreach (var (key, value) in extra)
             {
