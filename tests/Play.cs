@@ -30,7 +30,7 @@ namespace Tests
 
         /// <summary>
         /// A saved game past the tutorial whose board is given row by row from the top, e.g.
-        /// "2 4 / 8 16"; then the program starts on it, as a player's later launch does.
+        /// "2 4* / 8A 16" (a star on 4, the letter A on 8), with other saved values if given.
         /// </summary>
         public static string SavedGame(string rows, string mode = "m5x5", params (string key, object value)[] extra)
         {
@@ -39,9 +39,11 @@ namespace Tests
             for (int y = 0; y < lines.Length; y++)
                 for (int x = 0; x < lines[y].Length; x++)
                 {
+                    // A cell is a number, then * for a star, then a letter if it holds one.
                     var cell = lines[lines.Length - 1 - y][x];
-                    var number = cell.TrimEnd('*');
-                    board.Add("Desk" + x + "_" + y + "|" + number + ";DeskStar" + x + "_" + y + "|" + (cell.EndsWith("*") ? "1" : "0") + ";DeskLetter" + x + "_" + y + "|-;");
+                    var number = new string(cell.TakeWhile(char.IsDigit).ToArray());
+                    var letter = char.IsLetter(cell[cell.Length - 1]) ? cell[cell.Length - 1] : '-';
+                    board.Add("Desk" + x + "_" + y + "|" + number + ";DeskStar" + x + "_" + y + "|" + (cell.Contains('*') ? "1" : "0") + ";DeskLetter" + x + "_" + y + "|" + letter + ";");
                 }
             board.Add("IsGameOver|0;");
             var prefs = NewPrefs();
