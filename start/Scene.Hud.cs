@@ -263,10 +263,8 @@ namespace Start
             Set(menu, "activeColorIsNoAds", (Color32)Color.white);
             Set(menu, "disableColorIsNoAds", (Color32)Color.grey);
 
-            var corner = Btn("TopLeft", menuObject, null);
-            var topLeft = corner.gameObject.AddComponent<UITopLeftAreaInMenu>();
-            corner.onClick.AddListener(topLeft.Click);
-            var inner = UiObj("TopLeftInner", corner.gameObject);
+            var topLeft = UiObj("TopLeftArea", menuObject).AddComponent<UITopLeftAreaInMenu>();
+            var inner = Btn("TopLeft", topLeft.gameObject, topLeft.Click).gameObject;
             var missionPanel = Rect("MissionPanel", inner);
             Label("SText Mission", missionPanel.gameObject);
             var giftPanel = Rect("GiftPanel", inner);
