@@ -201,7 +201,7 @@ namespace Start
             var shop = Ui<UISkins>("Skins", Canvas, false);
             Label("SBText Skins", shop.gameObject);
             var content = UiObj("Content", shop.gameObject);
-            Btn("SkinsClose", shop.gameObject, UI.ClickCloseSkins);
+            Btn("SkinsClose", shop.gameObject, UI.ChangeToPrevState);
 
             var cellObject = EngineHost.AsPrefab(UiObj("SkinCell", null));
             var cell = cellObject.AddComponent<UISkinCell>();
@@ -336,11 +336,13 @@ namespace Start
             var shop = Popup<UIShopStars>("ShopStars");
             var go = shop.gameObject;
             var video = Btn("StarsVideo", go, () => shop.ClickBuyStars(0));
+            Label("SText StarsVideo", video.gameObject);
             string[] packs = { "smallcoinspack", "bigcoinspack", "largecoinspack", "hugecoinspack" };
             for (int i = 0; i < packs.Length; i++)
             {
                 int id = i + 1;
                 var pack = Btn("StarsPack" + id, go, () => shop.ClickBuyStars(id));
+                Label("SText StarsPack" + id, pack.gameObject);
                 Price("StarsPack" + id + "Price", pack.gameObject, "com.norsano.twodots." + packs[i]);
             }
             Btn("ShopStarsClose", go, UI.AnimHideShopStarsPopup);
