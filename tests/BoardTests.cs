@@ -35,6 +35,10 @@ namespace Tests
             host.Run("drag 0,0 3,0");
             Assert.Equal(8, host.Scene.Grid.GridItems[3, 0].Number);
             Assert.Equal(16, ResourceManager.Instance.CurrentScore);
+
+            host = Play.Continue(Play.SavedGame("8 4 8 16 32 / 2 8 16 32 64 / 2 16 32 64 128 / 2 32 64 128 256 / 2 4 8 16 32"));
+            host.Run("drag 0,3 0,0");
+            Assert.Equal(8, host.Scene.Grid.GridItems[0, 0].Number);
         }
 
         [Fact]
@@ -93,6 +97,8 @@ namespace Tests
             Assert.Contains("GameOverHome", screen);
             Assert.Contains("GameOverVideo", screen);
             Assert.NotNull(GameManager.CurrTextureScreenshot);
+            host.Run("tap GameOverVideo");
+            Assert.Equal(25, ResourceManager.Instance.Stars);
 
             host.Run("tap GameOverRestart");
             Assert.Equal(GameState.Play, host.Scene.Game.GetGameState());

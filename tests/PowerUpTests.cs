@@ -69,6 +69,26 @@ namespace Tests
         }
 
         [Fact]
+        public void SpentUndoComesBackOnTheClockAndANewGameRefillsIt()
+        {
+            var host = NoMoreMoves();
+            host.Run("tap Undo");
+            Assert.Equal(2, ResourceManager.Instance.Undo.Count);
+            UnityEngine.PlayerPrefs.SetString("Undo_RefillTime", (Helpers.GetCurrentUnixTimestamp() - 1).ToString());
+            host.Run("wait 1");
+            Assert.Equal(3, ResourceManager.Instance.Undo.Count);
+
+            host.Run("drag 0,0 1,0");
+            host.Run("wait 3");
+            host.Run("tap Undo");
+            host.Run("tap Pause");
+            host.Run("tap PauseHome");
+            host.Run("tap MessageYes");
+            host.Run("tap Play");
+            Assert.Equal(3, ResourceManager.Instance.Undo.Count);
+        }
+
+        [Fact]
         public void X2FromTheNoMoreMovesPopupDoublesTheTappedDotForStars()
         {
             var host = NoMoreMoves();
