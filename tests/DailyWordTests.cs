@@ -20,19 +20,11 @@ namespace Tests
             return Play.Continue(Play.SavedGame(Board + "2" + letter + " 2 4 8 16", "m5x5", values.Concat(extra).ToArray()));
         }
 
-        private static void Developer(Start.Host host, string button)
-        {
-            for (int i = 0; i < 10; i++)
-                host.Run("tap DevTap");
-            host.Run("tap " + button);
-            host.Run("tap DevClose");
-        }
-
         [Fact]
         public void LettersAppearOnNewDotsOfAClassicGameButNotInTimedModes()
         {
             var host = Play.Launch(Play.SavedGame("2 4 / 8 2", "m5x5", ("IsFinishedGame", 1)));
-            Developer(host, "DevLetters");
+            Play.Developer(host, "DevLetters");
             host.Run("tap Play");
             host.Run(Play.DragPair(host));
             var letters = host.Scene.Grid.GridItems.Cast<GridItem>().Where(item => item.Letter != '-').ToList();

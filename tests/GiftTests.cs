@@ -60,10 +60,7 @@ namespace Tests
         {
             var host = Play.Launch(Menu(("Gift_NextTime", (Helpers.GetCurrentUnixTimestamp() + 600).ToString())));
             Assert.False(ResourceManager.Instance.Gift.IsAvailable);
-            for (int i = 0; i < 10; i++)
-                host.Run("tap DevTap");
-            host.Run("tap DevResetGift");
-            host.Run("tap DevClose");
+            Play.Developer(host, "DevResetGift");
             Assert.True(ResourceManager.Instance.Gift.IsAvailable);
             Assert.Contains("Gift", host.Screen());
         }

@@ -15,12 +15,7 @@ namespace Tests
             host.Run("wait 1");
             Assert.Contains("Link the two 2s", host.Screen());
 
-            host.Run("drag 0,0 0,1");
-            host.Run("wait 1");
-            host.Run("drag 0,1 0,0 1,0");
-            host.Run("wait 1");
-            host.Run("drag 1,0 1,1 2,1 2,0");
-            host.Run("wait 2");
+            Play.FinishTutorial(host);
 
             Assert.Equal(GameState.Play, host.Scene.Game.GetGameState());
             Assert.Same(host.Scene.Grid, host.ActiveGrid());
@@ -74,13 +69,7 @@ namespace Tests
         {
             var prefs = Play.NewPrefs();
             var host = Play.Launch(prefs);
-            host.Run("wait 1");
-            host.Run("drag 0,0 0,1");
-            host.Run("wait 1");
-            host.Run("drag 0,1 0,0 1,0");
-            host.Run("wait 1");
-            host.Run("drag 1,0 1,1 2,1 2,0");
-            host.Run("wait 2");
+            Play.FinishTutorial(host);
             var board = Play.Board(host);
             host.Quit();
 

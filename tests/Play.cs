@@ -79,6 +79,27 @@ namespace Tests
         }
 
         /// <summary>
+        /// The three steps of the first launch's tutorial, drawn as it shows them.
+        /// </summary>
+        public static void FinishTutorial(Host host)
+        {
+            foreach (var command in new[] { "wait 1", "drag 0,0 0,1", "wait 1", "drag 0,1 0,0 1,0", "wait 1", "drag 1,0 1,1 2,1 2,0", "wait 2" })
+                host.Run(command);
+        }
+
+        /// <summary>
+        /// Ten taps open the developer panel; the buttons are tapped, then it is closed.
+        /// </summary>
+        public static void Developer(Host host, params string[] buttons)
+        {
+            for (int i = 0; i < 10; i++)
+                host.Run("tap DevTap");
+            foreach (var button in buttons)
+                host.Run("tap " + button);
+            host.Run("tap DevClose");
+        }
+
+        /// <summary>
         /// A drag over the first two equal neighbours of the board, as "drag x,y x,y".
         /// </summary>
         public static string DragPair(Host host)

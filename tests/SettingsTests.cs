@@ -52,10 +52,7 @@ namespace Tests
             host.Run("tap Pause");
             host.Run("tap PauseHome");
             host.Run("tap MessageYes");
-            for (int i = 0; i < 10; i++)
-                host.Run("tap DevTap");
-            foreach (var button in new[] { "DevDoubleDots", "DevStars", "DevNewWord", "DevClose" })
-                host.Run("tap " + button);
+            Play.Developer(host, "DevDoubleDots", "DevStars", "DevNewWord");
             Assert.NotEqual(word, ResourceManager.Instance.DailyQuest.CurrentWord);
             Assert.Equal("4 8 16 32 64 / 8 16 32 64 128 / 16 32 64 128 256 / 32 64 128 256 512 / 4 4 8 16 32", Play.Board(host));
 

@@ -103,10 +103,7 @@ namespace Tests
         public void DeveloperUnlockOwnsEverySkinAndRemovesAds()
         {
             var host = Menu();
-            for (int i = 0; i < 10; i++)
-                host.Run("tap DevTap");
-            host.Run("tap DevUnlockAll");
-            host.Run("tap DevClose");
+            Play.Developer(host, "DevUnlockAll");
             Assert.True(host.Scene.Skins.IsAllSkinsOpen());
             Assert.True(ResourceManager.Instance.IsNoAds);
             Assert.DoesNotContain("MenuRemoveAds", host.Screen());
