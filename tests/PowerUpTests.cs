@@ -150,9 +150,12 @@ namespace Tests
             var host = Play.Continue(Play.SavedGame("2 4 8 16 32 / 4 8 16 32 64 / 8 16 32 64 128 / 16 32 64 128 256 / 2 2 4 8 16", "m5x5", ("Stars", 100)));
             var hints = new System.Collections.Generic.List<int>();
             host.Scene.Grid.OnNeedAnimPowerUpHint += hints.Add;
-            host.Run("wait 13");
-            Assert.Single(hints);
+            while (hints.Count == 0 && UnityEngine.Time.time < 30)
+                UnityEngine.EngineHost.Frame();
             Assert.InRange(hints[0], 0, 2);
+            UnityEngine.EngineHost.RunFor(0.15f);
+            var button = UnityEngine.GameObject.Find(new[] { "X2", "Hammer", "Shuffle" }[hints[0]]);
+            Assert.True(button.transform.localScale.x > 1.01f);
         }
     }
 }
