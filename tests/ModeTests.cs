@@ -33,6 +33,7 @@ namespace Tests
             host.Run("wait 5");
             Assert.Equal(60, ResourceManager.Instance.CountdownModeTimer);
             Assert.Contains("You have 60 seconds", host.Screen());
+            Assert.DoesNotContain(" X2 ", host.Screen());
 
             host.Run(Play.DragPair(host));
             host.Run("wait 10");
