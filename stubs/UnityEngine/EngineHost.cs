@@ -16,19 +16,6 @@ namespace UnityEngine
         /// <summary>Set by the DOTween stand-in: forget every tween (called by Reset).</summary>
         public static Action TweenReset;
 
-        /// <summary>True between BeginScene and EndScene.</summary>
-        public static bool IsBuildingScene { get { return World.Building; } }
-
-        /// <summary>Every live scene object (not prefabs, not destroyed), in creation order.</summary>
-        public static IEnumerable<GameObject> AllObjects
-        {
-            get
-            {
-                foreach (var go in World.Objects.ToArray())
-                    if (!go._destroyed && !go.IsAsset) yield return go;
-            }
-        }
-
         /// <summary>From now on created objects and added components get no messages until EndScene.</summary>
         public static void BeginScene() { World.Building = true; }
 

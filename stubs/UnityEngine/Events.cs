@@ -11,8 +11,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { if (call != null) _listeners.Add(call); }
 
-        public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
-
         public void RemoveAllListeners() { _listeners.Clear(); }
 
         /// <summary>Calls the listeners in the order they were added (as they were when Invoke began).</summary>

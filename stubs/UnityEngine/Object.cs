@@ -23,8 +23,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() { return _id; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public override bool Equals(object other) { return this == (other as Object); }

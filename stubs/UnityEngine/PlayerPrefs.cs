@@ -1,8 +1,7 @@
 // Stand-in for Unity's engine: PlayerPrefs. Values live in memory; the host names a file
 // (PlayerPrefs.FilePath) that is loaded when set and written by Save(), as one JSON object:
-// { "key": ["int", 5], "other": ["float", "1.5"], "name": ["string", "text"] }.
+// { "key": ["int", 5], "name": ["string", "text"] }.
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -33,25 +32,12 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { _values[key] = value; }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return _values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value) { _values[key] = value; }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return _values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         }
 
         public static void SetString(string key, string value) { _values[key] = value ?? ""; }
-
-        public static bool HasKey(string key) { return _values.ContainsKey(key); }
-
-        public static void DeleteKey(string key) { _values.Remove(key); }
-
-        public static void DeleteAll() { _values.Clear(); }
 
         /// <summary>Writes the file named by FilePath; does nothing without one.</summary>
         public static void Save()
@@ -70,7 +56,6 @@ namespace UnityEngine
                     switch (kv.Value)
                     {
                         case int i: w.WriteStringValue("int"); w.WriteNumberValue(i); break;
-                        case float f: w.WriteStringValue("float"); w.WriteStringValue(f.ToString("R", CultureInfo.InvariantCulture)); break;
                         default: w.WriteStringValue("string"); w.WriteStringValue((string)kv.Value); break;
                     }
                     w.WriteEndArray();
@@ -88,7 +73,6 @@ namespace UnityEngine
                     var kind = p.Value[0].GetString();
                     var v = p.Value[1];
                     if (kind == "int") _values[p.Name] = v.GetInt32();
-                    else if (kind == "float") _values[p.Name] = float.Parse(v.GetString(), CultureInfo.InvariantCulture);
                     else _values[p.Name] = v.GetString();
                 }
         }

@@ -68,8 +68,6 @@ namespace UnityEngine
             else _positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index) { return index >= 0 && index < _positions.Count ? _positions[index] : Vector3.zero; }
-
         public void SetColors(Color start, Color end)
         {
             startColor = start;
