@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 namespace PririRix.Lang
@@ -55,15 +54,11 @@ namespace PririRix.Lang
         private static Dictionary<string, string[]> LoadTexts()
         {
             var result = new Dictionary<string, string[]>();
-            using (var reader = new StreamReader(typeof(LangManager).Assembly.GetManifestResourceStream("Texts.tsv")))
+            foreach (var line in net.priririx.lines2k.Helpers.ReadResourceLines("Texts.tsv"))
             {
-                string line;
-                while ((line = reader.ReadLine()) != null)
-                {
-                    var columns = line.Split('\t');
-                    if (columns.Length == 3)
-                        result[columns[0]] = new[] { columns[1].Replace("\\n", "\n"), columns[2].Replace("\\n", "\n") };
-                }
+                var columns = line.Split('\t');
+                if (columns.Length == 3)
+                    result[columns[0]] = new[] { columns[1].Replace("\\n", "\n"), columns[2].Replace("\\n", "\n") };
             }
             return result;
         }

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -78,7 +76,7 @@ namespace net.priririx.lines2k
         /// </summary>
         public string PrintTime
         {
-            get { return Helpers.FormatTimeWithMinutes(Math.Max(0, (int)Math.Ceiling(NextTime - Helpers.GetCurrentUnixTimestamp()))); }
+            get { return Helpers.FormatTimeUntil(NextTime); }
         }
 
         public int GetOpenLettersCount()
@@ -155,18 +153,7 @@ namespace net.priririx.lines2k
         /// </summary>
         private static string[] LoadWords()
         {
-            var result = new List<string>();
-            using (var reader = new StreamReader(typeof(DailyQuestManager).Assembly.GetManifestResourceStream("Words.tsv")))
-            {
-                string line;
-                while ((line = reader.ReadLine()) != null)
-                {
-                    line = line.Trim();
-                    if (line.Length == WORD_LENGTH)
-                        result.Add(line);
-                }
-            }
-            return result.ToArray();
+            return Helpers.ReadResourceLines("Words.tsv").Select(line => line.Trim()).Where(line => line.Length == WORD_LENGTH).ToArray();
         }
     }
 }

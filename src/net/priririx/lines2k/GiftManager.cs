@@ -37,7 +37,7 @@ namespace net.priririx.lines2k
         /// </summary>
         public string PrintTime
         {
-            get { return Helpers.FormatTimeWithMinutes(Math.Max(0, (int)Math.Ceiling(NextTime - Helpers.GetCurrentUnixTimestamp()))); }
+            get { return Helpers.FormatTimeUntil(NextTime); }
         }
 
         /// <summary>

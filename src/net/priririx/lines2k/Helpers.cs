@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -35,6 +37,27 @@ namespace net.priririx.lines2k
             if (seconds >= 3600)
                 return string.Format("{0}:{1:00}:{2:00}", seconds / 3600, seconds / 60 % 60, seconds % 60);
             return string.Format("{0}:{1:00}", seconds / 60, seconds % 60);
+        }
+
+        /// <summary>
+        /// The time left until a moment of the device clock, as FormatTimeWithMinutes prints it.
+        /// </summary>
+        public static string FormatTimeUntil(double timestamp)
+        {
+            return FormatTimeWithMinutes(Math.Max(0, (int)Math.Ceiling(timestamp - GetCurrentUnixTimestamp())));
+        }
+
+        /// <summary>
+        /// The lines of a data file shipped inside the game (Texts.tsv, Missions.tsv, Words.tsv).
+        /// </summary>
+        public static IEnumerable<string> ReadResourceLines(string name)
+        {
+            using (var reader = new StreamReader(typeof(Helpers).Assembly.GetManifestResourceStream(name)))
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                    yield return line;
+            }
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Assets.Scripts.Synonia.Grid;
@@ -152,21 +151,17 @@ namespace net.priririx.lines2k
         private static List<Entry> LoadEntries()
         {
             var result = new List<Entry>();
-            using (var reader = new StreamReader(typeof(MissionsManager).Assembly.GetManifestResourceStream("Missions.tsv")))
+            foreach (var line in Helpers.ReadResourceLines("Missions.tsv"))
             {
-                string line;
-                while ((line = reader.ReadLine()) != null)
-                {
-                    var columns = line.Split('\t');
-                    if (columns.Length == 4)
-                        result.Add(new Entry
-                        {
-                            Type = Enum.Parse<MissionType>(columns[0]),
-                            Var1 = int.Parse(columns[1]),
-                            Target = int.Parse(columns[2]),
-                            Reward = int.Parse(columns[3])
-                        });
-                }
+                var columns = line.Split('\t');
+                if (columns.Length == 4)
+                    result.Add(new Entry
+                    {
+                        Type = Enum.Parse<MissionType>(columns[0]),
+                        Var1 = int.Parse(columns[1]),
+                        Target = int.Parse(columns[2]),
+                        Reward = int.Parse(columns[3])
+                    });
             }
             return result;
         }
