@@ -119,7 +119,6 @@ namespace Start
             for (int i = 0; i < 3; i++)
                 costs[i] = Label(buttons[i].name + "Cost", buttons[i].gameObject);
             Set(panel, "grid", Grid);
-            Set(panel, "gridInput", Grid.GetComponent<Assets.Scripts.Synonia.Grid.GridInput>());
             Set(panel, "sound", Sound);
             Set(panel, "buttons", System.Array.ConvertAll(buttons, button => button.GetComponent<RectTransform>()));
             Set(panel, "costTexts", costs);
@@ -167,10 +166,8 @@ namespace Start
         private GameObject BuildSmallMissions(GameObject hud)
         {
             var panel = UiObj("SmallMissionsPanel", hud, false);
-            var button = Btn("SmallMissions", panel, null);
-            var missions = button.gameObject.AddComponent<UISmallMissions>();
-            button.onClick.AddListener(missions.Click);
-            var inner = Rect("Inner", button.gameObject);
+            var missions = Btn<UISmallMissions>("SmallMissions", panel, component => component.Click);
+            var inner = Rect("Inner", missions.gameObject);
             var progress = Rect("Progress", inner.gameObject);
             Set(missions, "game", Game);
             Set(missions, "sound", Sound);
@@ -185,30 +182,26 @@ namespace Start
             Set(missions, "fillProgressImage", Ui<Image>("Fill", progress.gameObject));
             Set(missions, "fillProgressText", Label("FillText", progress.gameObject));
             Set(missions, "title", Label("Title", inner.gameObject));
-            return button.gameObject;
+            return missions.gameObject;
         }
 
         private GameObject BuildSmallDailyQuest(GameObject hud)
         {
-            var button = Btn("SmallDailyQuest", hud, null);
-            var quest = button.gameObject.AddComponent<UISmallDailyQuest>();
-            button.onClick.AddListener(quest.Click);
-            var inner = Rect("Inner", button.gameObject);
+            var quest = Btn<UISmallDailyQuest>("SmallDailyQuest", hud, component => component.Click);
+            var inner = Rect("Inner", quest.gameObject);
             Set(quest, "game", Game);
             Set(quest, "sound", Sound);
             Set(quest, "innerRectTr", inner);
             Set(quest, "icon", Rect("Icon", inner.gameObject));
             Set(quest, "text", Label("Letters", inner.gameObject));
             Set(quest, "uiController", UI);
-            return button.gameObject;
+            return quest.gameObject;
         }
 
         private GameObject BuildSmallGift(GameObject hud)
         {
-            var button = Btn("SmallGift", hud, null);
-            var gift = button.gameObject.AddComponent<UISmallGift>();
-            button.onClick.AddListener(gift.Click);
-            var inner = Rect("Inner", button.gameObject);
+            var gift = Btn<UISmallGift>("SmallGift", hud, component => component.Click);
+            var inner = Rect("Inner", gift.gameObject);
             var active = Rect("Active", inner.gameObject);
             var notActive = Rect("NotActive", inner.gameObject, false);
             Set(gift, "game", Game);
@@ -219,7 +212,7 @@ namespace Start
             Set(gift, "activeStateIcon", Rect("Icon", active.gameObject));
             Set(gift, "time", Label("Time", notActive.gameObject));
             Label("SText Gift", active.gameObject);
-            return button.gameObject;
+            return gift.gameObject;
         }
 
         /// <summary>
@@ -285,11 +278,9 @@ namespace Start
             Label("SBText GameModes", modesObject);
             foreach (var mode in new[] { GameMode.m4x4, GameMode.m3x3, GameMode.sec60, GameMode.sec120, GameMode.moves30, GameMode.moves60 })
             {
-                var button = Btn("Mode_" + mode, modesObject, null);
-                var cell = button.gameObject.AddComponent<UIGameModeCell>();
-                    button.onClick.AddListener(cell.Select);
-                Label("SText Mode_" + mode, button.gameObject);
-                var best = UiObj("BestPanel", button.gameObject, false);
+                var cell = Btn<UIGameModeCell>("Mode_" + mode, modesObject, component => component.Select);
+                Label("SText Mode_" + mode, cell.gameObject);
+                var best = UiObj("BestPanel", cell.gameObject, false);
                 Set(cell, "gameSkins", Skins);
                 Set(cell, "uiGameModes", modes);
                 Set(cell, "bestCellPanel", best);

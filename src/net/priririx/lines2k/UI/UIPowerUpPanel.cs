@@ -14,7 +14,6 @@ namespace net.priririx.lines2k.UI
     public class UIPowerUpPanel : MonoBehaviour
     {
         [SerializeField] private Grid grid;
-        [SerializeField] private GridInput gridInput;
         [SerializeField] private SoundManager sound;
         [SerializeField] private RectTransform[] buttons;
         [SerializeField] private Text[] costTexts;
@@ -68,7 +67,7 @@ namespace net.priririx.lines2k.UI
         {
             if (!CanPay(rm.ShufflePowerUp))
                 return;
-            gridInput.ShufflePowerUp();
+            grid.GetComponent<GridInput>().ShufflePowerUp();
             rm.ShufflePowerUp.Apply();
             rm.HammerPowerUp.UpCost();
             rm.X2PowerUp.UpCost();

@@ -1,4 +1,5 @@
 using Assets.Scripts.Synonia;
+using UnityEngine;
 
 namespace net.priririx.lines2k.UI
 {
@@ -8,7 +9,7 @@ namespace net.priririx.lines2k.UI
     /// </summary>
     public class UIRevive : UIPopup
     {
-        [UnityEngine.SerializeField] private GameManager gameManager;
+        [SerializeField] private GameManager gameManager;
 
         public void OnCloseButtonClicked()
         {
