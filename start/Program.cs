@@ -4,8 +4,10 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using Assets.Scripts.Synonia.Data;
 using Assets.Scripts.Synonia.Grid;
 using net.priririx.lines2k;
 using net.priririx.lines2k.UI;
@@ -17,7 +19,7 @@ namespace Start
 {
     public static class Program
     {
-        public const string Usage = "Commands: tap NAME | drag X,Y X,Y ... | wait S | back | away S | quit";
+        public const string Usage = "Commands: tap NAME | drag X,Y X,Y ... [hold] | wait S | back | away S | quit";
 
         /// <summary>
         /// Options: --prefs FILE (the saved game, default game.prefs), --offline (no connection),
@@ -56,6 +58,14 @@ namespace Start
     {
         public Scene Scene { get; private set; }
 
+        /// <summary>The dot under a finger kept down after a drag ... hold, until the next command.</summary>
+        private GridItem held;
+
+        /// <summary>The dots that the help system's hint pulsed since the last screen.</summary>
+        private readonly HashSet<GridItem> hinted = new HashSet<GridItem>();
+
+        private static readonly FieldInfo HintField = typeof(HelpSystem).GetField("movementGridItems", BindingFlags.Instance | BindingFlags.NonPublic);
+
         public static Host Launch(string prefsPath)
         {
             EngineHost.Reset();
@@ -77,16 +87,18 @@ namespace Start
         {
             var words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             string result = string.Empty;
+            if (held != null)
+                Lift();
             switch (words.Length == 0 ? string.Empty : words[0])
             {
                 case "tap":
                     result = Tap(words.Length > 1 ? words[1] : string.Empty);
                     break;
                 case "drag":
-                    result = Drag(words.Skip(1).ToArray());
+                    result = Drag(words.Skip(1).Where(word => word != "hold").ToArray(), words.Last() == "hold");
                     break;
                 case "wait":
-                    EngineHost.RunFor(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    RunFor(float.Parse(words[1], CultureInfo.InvariantCulture));
                     return result;
                 case "back":
                     Input.PressKey(KeyCode.Escape);
@@ -99,8 +111,26 @@ namespace Start
                 default:
                     return Program.Usage;
             }
-            EngineHost.RunFor(1f);
+            RunFor(1f);
             return result;
+        }
+
+        /// <summary>
+        /// Frames for that many seconds, as EngineHost.RunFor, noting the dots that the hint pulses.
+        /// </summary>
+        private void RunFor(float seconds)
+        {
+            int frames = (int)Math.Ceiling(seconds * 60.0 - 1e-4);
+            for (int i = 0; i < frames; i++)
+                Frame();
+        }
+
+        private void Frame()
+        {
+            EngineHost.Frame();
+            var hint = (List<GridItem>)HintField.GetValue(Scene.Help);
+            // The hint pulses its dots up to 1.2; picking up or merging dots pulses them less.
+            hinted.UnionWith(hint.Where(item => item != null && item.transform.localScale.x > 1.15f));
         }
 
         /// <summary>
@@ -111,19 +141,26 @@ namespace Start
             var button = Buttons().FirstOrDefault(pair => pair.Key == name).Value;
             if (button == null)
                 return "No button " + name + " on the screen.";
+            // A touch presses and lifts; the button answers on the lift.
+            Input.SetMouseButton(0, true);
+            Frame();
+            Input.SetMouseButton(0, false);
+            Frame();
             if (button.interactable)
                 button.onClick.Invoke();
             return string.Empty;
         }
 
         /// <summary>
-        /// A finger put down on the first cell, slid through the others and lifted.
+        /// A finger put down on the first cell, slid through the others and lifted, or kept down.
         /// </summary>
-        private string Drag(string[] cells)
+        private string Drag(string[] cells, bool hold)
         {
             var grid = ActiveGrid();
             if (grid == null || grid.GridItems == null || cells.Length == 0)
                 return "No board on the screen.";
+            if (BoardCovered())
+                return "The board is covered.";
             var items = new List<GridItem>();
             foreach (var cell in cells)
             {
@@ -134,18 +171,34 @@ namespace Start
                 items.Add(grid.GridItems[x, y]);
             }
             Input.SetMouseButton(0, true);
-            EngineHost.Frame();
+            Frame();
             items[0].GridItemMouseDown();
-            EngineHost.Frame();
+            Frame();
             foreach (var item in items.Skip(1))
             {
                 item.GridItemMouseEnter();
-                EngineHost.Frame();
+                Frame();
             }
-            Input.SetMouseButton(0, false);
-            items[0].SendMessage("OnMouseUp");
-            EngineHost.Frame();
+            held = items[0];
+            if (!hold)
+                Lift();
             return string.Empty;
+        }
+
+        private void Lift()
+        {
+            Input.SetMouseButton(0, false);
+            held.SendMessage("OnMouseUp");
+            held = null;
+            Frame();
+        }
+
+        /// <summary>
+        /// A window, a popup, the developer tools or the launch logo lies over the board.
+        /// </summary>
+        public bool BoardCovered()
+        {
+            return OpenWindows().Any(panel => panel.GetComponent<UIWindow>() != null || panel.name == "LogoPanel" || panel.name == "DeveloperTools");
         }
 
         public Grid ActiveGrid()
@@ -162,7 +215,9 @@ namespace Start
         public List<KeyValuePair<string, Button>> Buttons()
         {
             var buttons = new List<Button>();
-            Collect(Scene.Canvas.transform, buttons);
+            // The launch logo covers the whole screen until it goes.
+            if (!OpenWindows().Any(panel => panel.name == "LogoPanel"))
+                Collect(Scene.Canvas.transform, buttons);
             var result = new List<KeyValuePair<string, Button>>();
             foreach (var button in buttons)
             {
@@ -223,10 +278,11 @@ namespace Start
                 {
                     text.Append("  ");
                     for (int x = 0; x < grid.GridItems.GetLength(0); x++)
-                        text.Append(Dot(grid.GridItems[x, y]).PadLeft(7));
+                        text.Append((Dot(grid.GridItems[x, y]) + (hinted.Contains(grid.GridItems[x, y]) ? "!" : string.Empty)).PadLeft(7));
                     text.AppendLine();
                 }
             }
+            hinted.Clear();
 
             var hud = Scene.Canvas.transform.Find("GameUI");
             if (hud != null && hud.gameObject.activeInHierarchy)

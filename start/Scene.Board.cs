@@ -42,10 +42,10 @@ namespace Start
             Set(pool, "_gridItemGameObject", animationPrefab);
 
             var help = Obj("HelpSystem", gameplay);
-            var helpSystem = help.AddComponent<HelpSystem>();
-            Set(helpSystem, "gameManager", Game);
-            Set(helpSystem, "grid", Grid);
-            Set(helpSystem, "_timeToHelp", 10f);
+            Help = help.AddComponent<HelpSystem>();
+            Set(Help, "gameManager", Game);
+            Set(Help, "grid", Grid);
+            Set(Help, "_timeToHelp", 10f);
             Set(Game, "_helpSystemGameObject", help);
             return gameplay;
         }

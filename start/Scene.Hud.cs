@@ -97,7 +97,6 @@ namespace Start
             Set(startup, "game", Game);
             Set(Game, "startupManager", startup);
             Set(Game, "_scorePanelGameObject", scorePanel);
-            Set(Game, "_scoreSystemGameObject", scorePanel);
             Set(Game, "_starsSystemGameObject", starsPanel);
             return hud;
         }
@@ -147,8 +146,10 @@ namespace Start
 
         private GameObject BuildScorePanel(GameObject hud)
         {
+            // The score logic has its own object, which stays active when the moves modes hide the panel.
             var panel = UiObj("ScorePanel", hud);
-            var score = panel.AddComponent<ScorePanel>();
+            var score = Obj("ScoreSystem", Game.transform.parent.gameObject).AddComponent<ScorePanel>();
+            Set(Game, "_scoreSystemGameObject", score.gameObject);
             Label("SText Score", panel);
             var current = Label("ScoreValue", panel);
             Label("SText Best", panel);

@@ -11,7 +11,8 @@ namespace Start
     {
         /// <summary>
         /// UIController's windows and popups, each inactive until its show code opens it, with the
-        /// dimmed backgrounds behind them.
+        /// dimmed backgrounds behind them. The later lie over the earlier, in the order in which the
+        /// back key closes them.
         /// </summary>
         private void BuildPopups()
         {
@@ -30,7 +31,6 @@ namespace Start
             Set(UI, "gift", BuildGift());
             Set(UI, "dailyQuest", BuildDailyQuest());
             Set(UI, "missions", BuildMissions());
-            Set(UI, "shopStarsPopup", BuildShopStars());
 
             var revive = Popup<UIRevive>("Revive");
             Set(revive, "gameManager", Game);
@@ -45,6 +45,11 @@ namespace Start
             Btn("RateLater", rateUs.gameObject, rateUs.ClickLater);
             Set(UI, "rateUs", rateUs);
 
+            var welcomeBack = Popup<UIPopup>("WelcomeBack");
+            Btn("WelcomeContinue", welcomeBack.gameObject, UI.ClickWelcomeBackContinue);
+            Btn("WelcomeNewGame", welcomeBack.gameObject, UI.ClickWelcomeBackStartNewGame);
+            Set(UI, "welcomeBackPopup", welcomeBack);
+
             var reachedStar = Popup<UIReachedStar>("ReachedStar");
             Set(reachedStar, "uiController", UI);
             Set(reachedStar, "skins", Skins);
@@ -52,10 +57,7 @@ namespace Start
             Btn("ReachedStarContinue", reachedStar.gameObject, reachedStar.ClickContinue);
             Set(UI, "reachedStarPopup", reachedStar);
 
-            var welcomeBack = Popup<UIPopup>("WelcomeBack");
-            Btn("WelcomeContinue", welcomeBack.gameObject, UI.ClickWelcomeBackContinue);
-            Btn("WelcomeNewGame", welcomeBack.gameObject, UI.ClickWelcomeBackStartNewGame);
-            Set(UI, "welcomeBackPopup", welcomeBack);
+            Set(UI, "shopStarsPopup", BuildShopStars());
 
             var message = Popup<UIMessagePopup>("Message", false);
             Set(message, "messageLabel", Label("MessageText", message.gameObject));

@@ -33,6 +33,7 @@ namespace Tests
             Assert.Contains("[LogoPanel]", host.Screen());
 
             host.Run("wait 7");
+            Assert.Equal("The board is covered.", host.Run("drag 4,0 4,1"));
             Assert.Equal("2 4 8 16 32 / 4 8 16 32 64 / 2 4 8 16 32 / 4 8 16 32 2 / 2 4 8 16 2", Play.Board(host));
             Assert.Contains("[WelcomeBack]", host.Screen());
 

@@ -1,6 +1,5 @@
 using System.IO;
-using System.Linq;
-using Assets.Scripts.Synonia.Grid;
+using System.Text.RegularExpressions;
 using Assets.Scripts.Synonia;
 using net.priririx.lines2k;
 using UnityEngine;
@@ -86,9 +85,9 @@ namespace Tests
             var host = Play.Continue(Play.SavedGame(Board));
             host.Run("drag 0,0 1,0");
             host.Run("wait 8");
-            Assert.DoesNotContain(host.Scene.Grid.GridItems.Cast<GridItem>(), item => item.transform.localScale.x > 1.01f);
-            host.Run("wait 1.2");
-            Assert.Contains(host.Scene.Grid.GridItems.Cast<GridItem>(), item => item.transform.localScale.x > 1.05f);
+            Assert.DoesNotMatch("[0-9]!", host.Screen());
+            host.Run("wait 2");
+            Assert.Equal(2, Regex.Matches(host.Screen(), "[0-9]!").Count);
         }
 
         [Fact]

@@ -52,6 +52,7 @@ namespace Tests
                 ("CountMoves", 2)));
             host.Run("drag 0,0 1,0");
             Assert.Equal(1, ResourceManager.Instance.CountMoves);
+            Assert.Equal(4, ResourceManager.Instance.CurrentScore);
             Assert.Contains("Moves: 1", host.Screen());
 
             host.Run("drag 3,1 4,1");

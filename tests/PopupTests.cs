@@ -30,8 +30,13 @@ namespace Tests
             host.Run("drag 3,0 4,0");
             host.Quit();
 
-            host = Play.Continue(prefs);
+            host = Play.Launch(prefs);
+            host.Run("wait 7");
             Assert.Contains("[ReachedStar] NEW BEST TILE! | 512", host.Screen());
+            // It lies over welcome back, which the back key closes after it.
+            Assert.Equal(string.Empty, host.Run("tap ReachedStarContinue"));
+            Assert.DoesNotContain("[ReachedStar]", host.Screen());
+            Assert.Contains("[WelcomeBack]", host.Screen());
         }
 
         [Fact]
