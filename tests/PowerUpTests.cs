@@ -41,6 +41,21 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoIsNotOfferedWithoutAnEarlierBoard()
+        {
+            // The revive's shuffle clears the undo history; one more move leaves a single board.
+            var host = Play.Continue(Play.SavedGame(DeadAfterMerge, "m3x3"));
+            host.Run("drag 0,0 1,0");
+            host.Run("wait 3");
+            host.Run("tap ReviveVideo");
+            host.Run("drag 0,0");
+            host.Run("wait 3");
+            Assert.Equal(GameState.NoMoreMoves, host.Scene.Game.GetGameState());
+            Assert.Equal(1, host.Scene.Grid.CountGridStates);
+            Assert.DoesNotContain(" Undo ", host.Screen());
+        }
+
+        [Fact]
         public void UndoPutsTheBoardBackAMove()
         {
             var host = NoMoreMoves();

@@ -37,6 +37,18 @@ namespace Tests
         }
 
         [Fact]
+        public void SkinChosenFromTheMenuBeforeAnyGameClosesCleanlyAndCountsForTheMission()
+        {
+            var host = Menu(("CurrentMission", "{\"Id\":6,\"Current\":0}"));
+            Assert.Equal(MissionType.ChangeSkin, ResourceManager.Instance.Mission.CurrentMission.Type);
+            host.Run("tap MenuShop");
+            host.Run("tap SkinUse");
+            host.Run("tap SkinsClose");
+            Assert.Empty(Debug.Errors);
+            Assert.True(ResourceManager.Instance.Mission.CurrentMission.IsCompleted);
+        }
+
+        [Fact]
         public void BuyingAPaidSkinIsDeclinedAndItStaysLocked()
         {
             var host = Menu();

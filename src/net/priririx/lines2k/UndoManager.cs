@@ -60,12 +60,15 @@ namespace net.priririx.lines2k
         public void UpdateTime()
         {
             var now = Helpers.GetCurrentUnixTimestamp();
+            int count = Count;
             while (Count < MAX_COUNT && now >= RefillTime)
             {
                 Count++;
                 RefillTime += REFILL_SECONDS;
             }
-            OnUpdateTime?.Invoke();
+            // With no step left the countdown is shown, so it is raised each second then.
+            if (Count != count || Count == 0)
+                OnUpdateTime?.Invoke();
         }
     }
 }

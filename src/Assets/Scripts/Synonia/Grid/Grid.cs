@@ -647,10 +647,12 @@ namespace Assets.Scripts.Synonia.Grid
 
         /// <summary>
         /// This rebuilds the board at a new size or padding from the newest stored state without
-        /// changing the history. It needs at least one stored state.
+        /// changing the history. Before any board is loaded there is nothing to rebuild.
         /// </summary>
         public void RefreshField(Base.IntVector2 sizeGrid, Vector2 gridPadding)
         {
+            if (gridStates.Count == 0)
+                return;
             ClearField();
             
             this.sizeGrid = sizeGrid;

@@ -242,9 +242,9 @@ namespace net.priririx.lines2k.UI
 				// A welcome-back popup is shown only after at least 300 seconds in the background,
 				// and never for a finished game; a game-over screen left that long is sent to the
 				// main menu instead.
-				if (Helpers.GetCurrentUnixTimestamp () - tSetPaused >= 300 && !gameManager.IsGameOver) 
+				if (Helpers.GetCurrentUnixTimestamp () - tSetPaused >= 300) 
 				{
-					if (gameManager.GetGameState () == GameState.MainMenu) 
+					if (gameManager.GetGameState () == GameState.MainMenu && !gameManager.IsGameOver) 
 					{
 						gameManager.OnShowWelcomeBackPopup();
 						AnimShowWelcomeBackPopup();

@@ -115,8 +115,8 @@ namespace net.priririx.lines2k.UI
 
         private void UpdateUndo()
         {
-            // With no connection or no saved board state the undo option is hidden entirely.
-            if (Application.internetReachability == NetworkReachability.NotReachable || grid.CountGridStates == 0)
+            // With no connection or no earlier board state to go back to the undo option is hidden entirely.
+            if (Application.internetReachability == NetworkReachability.NotReachable || grid.CountGridStates < 2)
             {
                 undoStepPanel.gameObject.SetActive(false);
                 undoTimePanel.gameObject.SetActive(false);
