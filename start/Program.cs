@@ -98,7 +98,7 @@ namespace Start
                     result = Drag(words.Skip(1).Where(word => word != "hold").ToArray(), words.Last() == "hold");
                     break;
                 case "wait":
-                    RunFor(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    EngineHost.RunFor(float.Parse(words[1], CultureInfo.InvariantCulture), NoteHint);
                     return result;
                 case "back":
                     Input.PressKey(KeyCode.Escape);
@@ -111,23 +111,21 @@ namespace Start
                 default:
                     return Program.Usage;
             }
-            RunFor(1f);
+            EngineHost.RunFor(1f, NoteHint);
             return result;
-        }
-
-        /// <summary>
-        /// Frames for that many seconds, as EngineHost.RunFor, noting the dots that the hint pulses.
-        /// </summary>
-        private void RunFor(float seconds)
-        {
-            int frames = (int)Math.Ceiling(seconds * 60.0 - 1e-4);
-            for (int i = 0; i < frames; i++)
-                Frame();
         }
 
         private void Frame()
         {
             EngineHost.Frame();
+            NoteHint();
+        }
+
+        /// <summary>
+        /// Notes the dots that the hint pulses.
+        /// </summary>
+        private void NoteHint()
+        {
             var hint = (List<GridItem>)HintField.GetValue(Scene.Help);
             // The hint pulses its dots up to 1.2; picking up or merging dots pulses them less.
             hinted.UnionWith(hint.Where(item => item != null && item.transform.localScale.x > 1.15f));
@@ -198,7 +196,16 @@ namespace Start
         /// </summary>
         public bool BoardCovered()
         {
-            return OpenWindows().Any(panel => panel.GetComponent<UIWindow>() != null || panel.name == "LogoPanel" || panel.name == "DeveloperTools");
+            return OpenWindows().Any(Covers);
+        }
+
+        /// <summary>
+        /// A window, a popup, the developer tools or the shown launch logo: what covers the board
+        /// and the buttons drawn before it.
+        /// </summary>
+        private static bool Covers(GameObject panel)
+        {
+            return panel.GetComponent<UIWindow>() != null || panel.name == "DeveloperTools" || panel.name == "LogoPanel" && panel.transform.localScale.y > 0;
         }
 
         public Grid ActiveGrid()
@@ -234,7 +241,7 @@ namespace Start
                 var child = parent.GetChild(i);
                 if (!child.gameObject.activeSelf)
                     continue;
-                if (child.GetComponent<UIWindow>() != null || child.name == "TutorialUI" || child.name == "DeveloperTools")
+                if (Covers(child.gameObject) || child.name == "TutorialUI")
                     buttons.Clear();
                 var button = child.GetComponent<Button>();
                 if (button != null)

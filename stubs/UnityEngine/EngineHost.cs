@@ -78,11 +78,16 @@ namespace UnityEngine
             World.ProcessDestroys();
         }
 
-        /// <summary>Frames until that many unscaled seconds have passed: ceil(seconds * 60) frames.</summary>
-        public static void RunFor(float seconds)
+        /// <summary>Frames until that many unscaled seconds have passed: ceil(seconds * 60) frames;
+        /// the host's afterFrame, if given, runs after each.</summary>
+        public static void RunFor(float seconds, Action afterFrame = null)
         {
             int frames = (int)Math.Ceiling(seconds * 60.0 - 1e-4);
-            for (int i = 0; i < frames; i++) Frame();
+            for (int i = 0; i < frames; i++)
+            {
+                Frame();
+                afterFrame?.Invoke();
+            }
         }
 
         /// <summary>OnApplicationPause(paused) on every enabled behaviour of active objects.</summary>
