@@ -42,6 +42,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ReleaseInAFrameWithoutAPhysicsStepStillMerges()
+        {
+            var host = Play.Continue(Play.SavedGame(Board));
+            // A physics step longer than the whole drag: no step runs in the frame of the release.
+            Time.fixedDeltaTime = 5f;
+            host.Run("drag 0,0 1,0");
+            Assert.Equal(4, host.Scene.Grid.GridItems[1, 0].Number);
+            Assert.Equal(4, ResourceManager.Instance.CurrentScore);
+        }
+
+        [Fact]
         public void ChainOverUnequalOrApartDotsIsRefused()
         {
             var host = Play.Continue(Play.SavedGame(Board));
@@ -103,6 +114,27 @@ namespace Tests
             host.Run("tap GameOverRestart");
             Assert.Equal(GameState.Play, host.Scene.Game.GetGameState());
             Assert.Equal(0, ResourceManager.Instance.CurrentScore);
+        }
+
+        [Fact]
+        public void LeftGameOverStopsTheHomeWiggleAndTheNextOneDropsTheOldScreenshot()
+        {
+            var host = Play.Continue(Play.SavedGame("2 4 8 16 32 / 4 8 16 32 64 / 8 16 32 64 128 / 16 32 64 128 256 / 2 2 8 16 32", "moves30", ("CountMoves", 1)));
+            host.Run("drag 0,0 1,0");
+            host.Run("wait 5");
+            var home = GameObject.Find("GameOverHome").transform;
+            var first = GameManager.CurrTextureScreenshot;
+            host.Run("tap GameOverRestart");
+            var angles = new System.Collections.Generic.List<float>();
+            EngineHost.RunFor(2f, () => angles.Add(home.localEulerAngles.z));
+            Assert.All(angles, angle => Assert.Equal(0f, angle));
+
+            ResourceManager.Instance.CountMoves = 1;
+            host.Run(Play.DragPair(host));
+            host.Run("wait 5");
+            Assert.Equal(GameState.GameOver, host.Scene.Game.GetGameState());
+            Assert.True(first == null);
+            Assert.NotNull(GameManager.CurrTextureScreenshot);
         }
     }
 }

@@ -27,6 +27,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AMissingKeyLeavesTheOtherTextMeshProTextsTranslated()
+        {
+            var host = Play.Launch(Play.SavedGame("2 4 / 8 2", "m5x5", ("IsFinishedGame", 1)));
+            var missing = new GameObject("SText NoSuchKey").AddComponent<TMPro.TextMeshProUGUI>();
+            var known = new GameObject("SText NewWord").AddComponent<TMPro.TextMeshProUGUI>();
+            // As the scene's own smart-named TextMeshPro texts would be collected.
+            typeof(Synonia.Data.LocalizationManager).GetField("_textMeshGameObjects", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(host.Scene.Localization, new[] { missing, known });
+            host.Run("tap MenuSettings");
+            host.Run("tap Language");
+            Assert.Equal(LangManager.Instance.Get("NewWord"), known.text);
+            Assert.Contains("[Settings] НАСТРОЙКИ", host.Screen());
+        }
+
+        [Fact]
         public void FirstLaunchFollowsTheSystemLanguage()
         {
             Application.systemLanguage = SystemLanguage.Russian;

@@ -57,7 +57,7 @@ namespace UnityEngine
         }
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { throw new NotSupportedException("AndroidJavaObject: not on Android"); }
 
@@ -66,6 +66,7 @@ namespace UnityEngine
         public T GetStatic<T>(string fieldName) { throw new NotSupportedException("AndroidJavaObject: not on Android"); }
         public T Call<T>(string methodName, params object[] args) { throw new NotSupportedException("AndroidJavaObject: not on Android"); }
         public void Call(string methodName, params object[] args) { throw new NotSupportedException("AndroidJavaObject: not on Android"); }
+        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

@@ -47,11 +47,14 @@ namespace UnityEngine
             Input.NextFrame();
             var list = World.Behaviours;
             int n = list.Count;
-            for (int i = 0; i < n && i < list.Count; i++)
-            {
-                var mb = list[i];
-                if (mb._running && mb._started && !mb._destroyed) Messages.Invoke(mb, MessageTable.For(mb).FixedUpdate, null);
-            }
+            // As many physics steps as fixedDeltaTime fits into the scaled time gone by: one a frame
+            // by default, none in a frame that does not reach the next step.
+            for (Time._fixedPending += Time.deltaTime; Time._fixedPending >= Time.fixedDeltaTime; Time._fixedPending -= Time.fixedDeltaTime)
+                for (int i = 0; i < n && i < list.Count; i++)
+                {
+                    var mb = list[i];
+                    if (mb._running && mb._started && !mb._destroyed) Messages.Invoke(mb, MessageTable.For(mb).FixedUpdate, null);
+                }
             for (int i = 0; i < n && i < list.Count; i++)
             {
                 var mb = list[i];

@@ -10,6 +10,7 @@ namespace UnityEngine
     public static class Time
     {
         internal static double _time, _unscaledTime;
+        internal static float _fixedPending;
 
         public static float time { get { return (float)_time; } }
         public static float unscaledTime { get { return (float)_unscaledTime; } }
@@ -31,6 +32,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             _time = _unscaledTime = 0;
+            _fixedPending = 0f;
             deltaTime = unscaledDeltaTime = 0f;
             fixedDeltaTime = 1f / 60f;
             timeScale = 1f;

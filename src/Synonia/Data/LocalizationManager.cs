@@ -89,6 +89,11 @@ namespace Synonia.Data
         {
             foreach (Text text in _textGameObjects)
             {
+                if (text == null)
+                {
+                    continue;
+                }
+
                 // "SBText" is checked first because a name holding it also contains "SText"; for
                 // example "SBText Play" yields key "Play", shown upper-cased.
                 string key = text.gameObject.name.Replace(
@@ -97,13 +102,7 @@ namespace Synonia.Data
 
                 key = key.Replace(" ", string.Empty);
 
-                if (text.gameObject == null)
-                {
-                    continue;
-                }
-
-                // A missing key on a Text only logs a warning, whereas the TextMeshPro loop below
-                // has no such guard.
+                // A missing key, on a Text or a TextMeshPro text, only logs a warning.
                 try
                 {
                     text.text = text.gameObject.name.Contains(_smartBigText) ? langManager.Get(key).ToUpper() : langManager.Get(key);
@@ -116,7 +115,7 @@ namespace Synonia.Data
 
 			foreach (TMPro.TextMeshProUGUI textMesh in _textMeshGameObjects)
 			{
-				if (textMesh.gameObject.name.Contains(_smartBigText) || textMesh.gameObject.name.Contains(_smartText))
+				if (textMesh != null && (textMesh.gameObject.name.Contains(_smartBigText) || textMesh.gameObject.name.Contains(_smartText)))
 				{
 					string key = textMesh.gameObject.name.Replace(
 						textMesh.gameObject.name.Contains(_smartBigText) ? _smartBigText : _smartText,
@@ -124,7 +123,14 @@ namespace Synonia.Data
 
 					key = key.Replace(" ", string.Empty);
 
-					textMesh.text = textMesh.gameObject.name.Contains(_smartBigText) ? langManager.Get(key).ToUpper() : langManager.Get(key);
+					try
+					{
+						textMesh.text = textMesh.gameObject.name.Contains(_smartBigText) ? langManager.Get(key).ToUpper() : langManager.Get(key);
+					}
+					catch (Exception)
+					{
+						Debug.LogWarning(key + " don't found");
+					}
 				}
 			}
 		}

@@ -418,6 +418,7 @@ namespace Assets.Scripts.Synonia
             int width = Screen.width;
             int height = Screen.height;
 
+            if (CurrTextureScreenshot != null) Destroy(CurrTextureScreenshot);
             CurrTextureScreenshot = new UnityEngine.Texture2D(width, height, TextureFormat.RGB24, false);
             CurrTextureScreenshot.ReadPixels(new UnityEngine.Rect(0, 0, width, height), 0, 0);
             CurrTextureScreenshot.Apply();
@@ -499,11 +500,12 @@ namespace Assets.Scripts.Synonia
         /// <summary>
         /// The current state sits at index 0 and the previous one at index 1; shifting left by two
         /// drops both, so the SetGameState below pushes the previous state back to index 0 with the
-        /// older history behind it. The Tutorial state cannot be left this way.
+        /// older history behind it. The Tutorial state cannot be left this way, nor can any state
+        /// within 0.2 s of the last change, which SetGameState would drop.
         /// </summary>
         public void ChangePrevGameState()
         {
-            if (GetGameState() == GameState.Tutorial)
+            if (GetGameState() == GameState.Tutorial || lastChangeStateTime + 0.2f >= Time.time)
                 return;
 
             GameState gs = GetPrevGameState();

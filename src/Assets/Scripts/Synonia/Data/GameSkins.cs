@@ -32,6 +32,7 @@ namespace Assets.Scripts.Synonia.Data
 
 		[SerializeField]
 		private GameObject _backgroundGameObject;
+		private Sequence _backgroundSequence;
 
 		[SerializeField]
 		private List<Skin> _gameSkins = new List<Skin>();
@@ -99,17 +100,19 @@ namespace Assets.Scripts.Synonia.Data
 		{
 			Skin skin = CurrentSkin;
 
+			// A background tween still running from the last change is stopped first.
+			if (_backgroundSequence != null) _backgroundSequence.Kill();
 			if (skin.BackgroundSprite)
 			{
 				_backgroundGameObject.SetActive(true);
 				_backgroundGameObject.GetComponent<SpriteRenderer>().sprite = skin.BackgroundSprite;
 				_backgroundGameObject.transform.localPosition = skin.BackgroundOffset;
-                DOTween.Sequence().Append(_backgroundGameObject.transform.DOScale(skin.BackgroundScale + new Vector3(0.2f, 0.2f, 0.2f), 0.5f))
+                _backgroundSequence = DOTween.Sequence().Append(_backgroundGameObject.transform.DOScale(skin.BackgroundScale + new Vector3(0.2f, 0.2f, 0.2f), 0.5f))
                     .Append(_backgroundGameObject.transform.DOScale(skin.BackgroundScale, 3));
             }
             else
 			{
-                DOTween.Sequence().Append(_backgroundGameObject.transform.DOScale(0, 0.3f))
+                _backgroundSequence = DOTween.Sequence().Append(_backgroundGameObject.transform.DOScale(0, 0.3f))
                     .OnComplete(() => _backgroundGameObject.SetActive(false));
 			}
 

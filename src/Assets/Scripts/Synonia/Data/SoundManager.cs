@@ -106,6 +106,12 @@ namespace Assets.Scripts.Synonia.Data
             PublishingService.Instance.OnDisableMusic += PublishingService_OnDisableMusic;
         }
 
+        private void OnDestroy()
+        {
+            PublishingService.Instance.OnEnableMusic -= PublishingService_OnEnableMusic;
+            PublishingService.Instance.OnDisableMusic -= PublishingService_OnDisableMusic;
+        }
+
         /// <summary>
         /// Mutes the effects and music sources without touching the saved switches, so enabling
         /// restores volumes from those switches.

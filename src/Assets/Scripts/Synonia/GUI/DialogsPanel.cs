@@ -110,9 +110,9 @@ namespace Assets.Scripts.Synonia.GUI
                     {
                         // The current Activity is reached through the Unity player class so that
                         // moveTaskToBack can be called on it.
-                        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                        AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-                        activity.Call<bool>("moveTaskToBack", true);
+                        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                        using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+                            activity.Call<bool>("moveTaskToBack", true);
                     }
                     else
                     Application.Quit();
@@ -280,14 +280,14 @@ namespace Assets.Scripts.Synonia.GUI
                     _menuBackgroundGameObject.SetActive(true);
                     _menuBackgroundGameObject.GetComponent<Image>().color = new Color(0, 0, 0, 0);
 
-                    Color targetColor = _backroundGameObject.GetComponent<Image>().color;
+                    Color targetColor = _menuBackgroundGameObject.GetComponent<Image>().color;
                     targetColor.a = 0.6f;
 
                     _menuBackgroundGameObject.GetComponent<Image>().DOColor(targetColor, 0.3f);
                 }
 
                 dialogGameObject.SetActive(true);
-                dialogGameObject.GetComponent<RectTransform>().DOScale(0, 0.3f);
+                dialogGameObject.GetComponent<RectTransform>().localScale = Vector3.zero;
                 // The dialog scales to 1.1 over 0.3 s, then settles to 1 over 0.1 s.
                 ZoomPlusAnimation(dialogGameObject.GetComponent<RectTransform>());
             });
@@ -371,11 +371,12 @@ namespace Assets.Scripts.Synonia.GUI
         //Включает игру после анимации закрытия
         IEnumerator DisableAfterDelay(GameObject activeGameObject, float delay)
         {
-            // Each call sets the game state to Play. One close therefore sets Play once for every
+            // Each call sets the game state to Play, unless the menu dialog stays open behind the
             // object it disables.
             yield return new WaitForSeconds(delay);
 
-            _gameManagerGameObject.GetComponent<IGameManagerEvents>().SetGameState(GameState.Play);
+            if (!_menuDialogGameObject.activeSelf || activeGameObject == _menuDialogGameObject)
+                _gameManagerGameObject.GetComponent<IGameManagerEvents>().SetGameState(GameState.Play);
             activeGameObject.SetActive(false);
         }
 

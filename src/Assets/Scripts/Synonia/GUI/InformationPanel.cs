@@ -58,11 +58,11 @@ namespace Assets.Scripts.Synonia.GUI
         {
             yield return new WaitForSeconds(delay);
 
-            // The hide bounce lasts 0.1 + 0.1 + 0.3 s. The block is despawned 0.3 s after the
-            // delay ends.
+            // The hide bounce lasts 0.1 + 0.1 + 0.3 s. The block is despawned when it ends, 0.5 s
+            // after the delay.
             Hide(infGameObject);
 
-            TrashMan.despawnAfterDelay(infGameObject, 0.3f);
+            TrashMan.despawnAfterDelay(infGameObject, 0.5f);
         }
 
         private void Hide(GameObject infGameObject)

@@ -93,7 +93,7 @@ namespace Assets.Scripts.Synonia.GUI
         {
             _itemTaken = true;
 
-            _nextItemText.text = gridItem.Number.ToString();
+            _nextItemText.text = (gridItem.Number * 2).ToString();
 
             // The next circle takes the skin colour of Number*2, so holding a 4 previews the
             // colour of 8.

@@ -544,6 +544,8 @@ namespace Assets.Scripts.Synonia.Grid
         {
 
             gridStates = new List<Dictionary<string, string>>();
+            ResourceManager.Instance.GridValues_1 = new Dictionary<string, string>();
+            ResourceManager.Instance.GridValues_2 = new Dictionary<string, string>();
 
             List<NumLetter> numbers = new List<NumLetter>();
 
@@ -950,7 +952,7 @@ namespace Assets.Scripts.Synonia.Grid
             gridStates.Insert(0, state);
 
             if (gridStates.Count > 5)
-                gridStates.RemoveRange(4, gridStates.Count - 5);
+                gridStates.RemoveRange(5, gridStates.Count - 5);
         }
 
         private Dictionary<string, string> GetCurrentGridState()

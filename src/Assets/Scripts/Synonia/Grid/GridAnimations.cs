@@ -130,7 +130,7 @@ namespace Assets.Scripts.Synonia.Grid
         }
         private void ConvertItem(GridItem converteditemgameobject)
         {
-            DOTween.Kill(converteditemgameobject);
+            DOTween.Kill(converteditemgameobject.transform);
             CollectStars(converteditemgameobject);
             ZoomPlusAnimation(converteditemgameobject.transform, 1.1f);
             var newitemgameobject = Instantiate(converteditemgameobject.GetComponent<GridItem>().MainRenderer.gameObject);

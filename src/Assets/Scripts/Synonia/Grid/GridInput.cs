@@ -283,7 +283,7 @@ namespace Assets.Scripts.Synonia.Grid
             }
         }
 
-        private void FixedUpdate()
+        private void Update()
         {
             if (takenGridItemsList.Count == 0)
             {
@@ -316,9 +316,8 @@ namespace Assets.Scripts.Synonia.Grid
             ///Отображает новый цифирный шарик.
             if (takenGridItemsList.Count != 0)
             {
-                // Runs only when the chain length changed since the last physics step, so the
-                // preview, its event and the helper tween fire once per change rather than every
-                // FixedUpdate.
+                // Runs only when the chain length changed since the last frame, so the preview,
+                // its event and the helper tween fire once per change rather than every Update.
                 if (_lastTakenItemsCount != takenGridItemsList.Count)
                 {
                     GridItem gridItem = takenGridItemsList[0];
@@ -424,9 +423,9 @@ namespace Assets.Scripts.Synonia.Grid
                     {
                        lastTakenItemIndex = takenGridItemsList.Count - 1;
                     }
-                    // Same preview computation as in FixedUpdate, repeated here so that NextNumber
-                    // is current at the moment the chain is resolved, even if FixedUpdate has not
-                    // run since the last change.
+                    // Same preview computation as in Update, repeated here so that NextNumber is
+                    // current at the moment the chain is resolved, even if Update has not run
+                    // since the last change.
                     int count = takenGridItemsList[0].Number;
                     /// Ищет нужное значение по которому можно будет проверить сколько кубиков на линии или в выбраном кубике.
                     for (int i = 0; i < takenGridItemsList.Count-1; i++)
@@ -474,13 +473,13 @@ namespace Assets.Scripts.Synonia.Grid
                         gridMatch.CheckMatch(takenGridItemsList, NextNumber, lastTakenItemIndex);
                     }
                 }
-                // Clearing the list before OnEndTakeItem means LastTakenItemOrNull returns null
-                // here, so endTakeItem listeners always receive null.
+                // The last taken tile is kept before the list is cleared, for endTakeItem listeners.
+                var lastTakenItem = LastTakenItemOrNull();
                 takenGridItemsList.Clear();
                 UnDraggAllItems();
                 ClearGridLinesGroup();
                 _linesGroupGameObject.GetComponent<LineRenderer>().SetVertexCount(0);
-                OnEndTakeItem(LastTakenItemOrNull());
+                OnEndTakeItem(lastTakenItem);
             }
         }
 

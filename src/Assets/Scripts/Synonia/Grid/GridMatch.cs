@@ -61,7 +61,8 @@ namespace Assets.Scripts.Synonia.Grid
                 {
                     item.Letter = '-';
                     ResourceManager.Instance.DailyQuest.OpenLetter();
-                    soundManager.PlaySound("MatchNewNumber");
+                    if(soundManager != null)
+                        soundManager.PlaySound("MatchNewNumber");
                 }
                 if (needPlacedItem != takenGridItems[i])
                 {

@@ -59,17 +59,18 @@ namespace net.priririx.lines2k.UI
 
         private void OnEnable()
         {
+            var isRvReady = PublishingService.Instance.IsRewardedVideoReady();
+            unlockNowForRwdBtn.interactable = isRvReady ? true : false;
+            var wasWordNotAvailable = wordNotAvailablePanel.gameObject.activeSelf;
             // Runs before the subscriptions, so the popup is filled even if no time update arrives
             // while it is open.
             UpdateLetters();
             rm.DailyQuest.OnUpdateTime += DailyQuestManager_OnUpdateTime;
             rm.DailyQuest.OnOpenedWord += DailyQuestManager_OnOpenedWord;
 
-            var isRvReady = PublishingService.Instance.IsRewardedVideoReady();
-            unlockNowForRwdBtn.interactable = isRvReady ? true : false;
             // An impression is counted only when the unlock button is both usable and actually
-            // visible.
-            if(isRvReady && wordNotAvailablePanel.gameObject.activeSelf)
+            // visible, and once: a switch to that panel in UpdateLetters has counted it already.
+            if(isRvReady && wasWordNotAvailable && wordNotAvailablePanel.gameObject.activeSelf)
                 GameAnalytics.Instance.TrackRVImpression("DAILY_QUEST_UNLOCK_NOW");
             // Must follow UpdateLetters, which creates the list that this method walks.
             UpdateColors();

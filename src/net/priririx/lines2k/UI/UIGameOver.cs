@@ -69,6 +69,7 @@ namespace net.priririx.lines2k.UI
 
             if(GameManager.CurrTextureScreenshot != null)
             {
+                if (screenshotSprite != null) Destroy(screenshotSprite);
                 screenshotSprite = Sprite.Create(GameManager.CurrTextureScreenshot, Rect.MinMaxRect(0, 0, GameManager.CurrTextureScreenshot.width, GameManager.CurrTextureScreenshot.height), new Vector2(0.5f, 0.5f));
                 screenshotImage.sprite = screenshotSprite;
                 // Width keeps the screenshot's aspect ratio at a height of 262, then both are
@@ -135,6 +136,13 @@ namespace net.priririx.lines2k.UI
                 animSq.Kill();
                 homeRectTr.localEulerAngles = Vector3.zero;
             }
+        }
+
+        private void OnDisable()
+        {
+            // The wiggle ends with the popup; OnEnable starts it again when it is still wanted.
+            if (animSq != null) animSq.Kill();
+            homeRectTr.localEulerAngles = Vector3.zero;
         }
 
         /// <summary>

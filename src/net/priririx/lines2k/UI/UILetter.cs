@@ -12,6 +12,7 @@ namespace net.priririx.lines2k.UI
         [SerializeField] Text letter;
         [SerializeField] Image bg;
         bool isActive;
+        Sequence shineAnim;
 
         readonly Color32 activeColor = new Color32(230, 79, 98, 255);
         readonly Color32 deactiveColor = new Color32(167, 167, 167, 255);
@@ -52,7 +53,7 @@ namespace net.priririx.lines2k.UI
                 if (this.isActive != isActive)
                 {
                     // shine anim olacak renk degistirilecek
-                    Sequence shineAnim = DOTween.Sequence();
+                    shineAnim = DOTween.Sequence();
                     shineAnim.Insert(0.8f, bg.DOColor(activeColor, 0.5f));
                     shineAnim.Insert(0.8f, this.transform.DOScale(1.05f, 0.25f));
                     shineAnim.Insert(1.05f + 0.1f, this.transform.DOScale(1f, 0.25f));
@@ -66,6 +67,7 @@ namespace net.priririx.lines2k.UI
             }
             else
             {
+                if (shineAnim != null) shineAnim.Kill(true);
                 bg.color = deactiveColor;
             }
         }
@@ -78,6 +80,8 @@ namespace net.priririx.lines2k.UI
             }
             else
             {
+                // A shine still pending from an earlier activation must not recolour it later.
+                if (shineAnim != null) shineAnim.Kill(true);
                 bg.color = deactiveColor;
             }
         }

@@ -55,6 +55,8 @@ namespace net.priririx.lines2k.UI
         }
         private void OnDisable()
         {
+            // Paused while hidden; the next OnUpdateTime plays it again where it is due.
+            if (animSq != null) animSq.Pause();
             // The manager may already be destroyed during shutdown. Touching Instance then would
             // recreate it or throw.
             if (!ResourceManager.IsNull)

@@ -34,8 +34,8 @@ namespace net.priririx.lines2k.UI
             animSq.Append(activeStateIcon.DOLocalRotate(new Vector3(0, 0, 1), 0.15f));
             animSq.Append(activeStateIcon.DOLocalRotate(new Vector3(0, 0, 0), 0.1f));
             animSq.Append(activeStateIcon.DOLocalRotate(new Vector3(0, 0, 0), 1.2f));
-            // This wiggle has no Pause, so it runs from Start even while the active state is
-            // hidden.
+            // This wiggle runs from Start even while the active state is hidden; it pauses only
+            // while the widget itself is disabled.
             animSq.SetLoops(-1);
         }
 
@@ -43,6 +43,7 @@ namespace net.priririx.lines2k.UI
         {
             rm.Gift.OnUpdateTime += Gift_OnUpdateTime;
             game.OnChangeGameState += GameManager_OnChangeGameState;
+            if (animSq != null) animSq.Play();
 
             // This only runs the empty state handler. The visible state first changes on the next
             // Gift.OnUpdateTime.
@@ -50,6 +51,7 @@ namespace net.priririx.lines2k.UI
         }
         private void OnDisable()
         {
+            if (animSq != null) animSq.Pause();
             if (!ResourceManager.IsNull)
             {
                 rm.Gift.OnUpdateTime -= Gift_OnUpdateTime;
