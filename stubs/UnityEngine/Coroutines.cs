@@ -16,7 +16,7 @@ namespace UnityEngine
 
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Wait { NextFrame, Seconds, EndOfFrame, Other }
+        internal enum Wait { NextFrame, Seconds, EndOfFrame, OtherCoroutine }
 
         internal MonoBehaviour _owner;
         internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();

@@ -33,7 +33,7 @@ namespace UnityEngine
             foreach (var mb in all) World.UpdateState(mb);
         }
 
-        /// <summary>Marks the object and its descendants as an asset: no messages, not found by Find*, copied by Instantiate.</summary>
+        /// <summary>Marks the object and its descendants as an asset: no messages, not found by Find* (Resources.FindObjectsOfTypeAll aside), copied by Instantiate.</summary>
         public static GameObject AsPrefab(GameObject go)
         {
             World.MarkAsset(go);

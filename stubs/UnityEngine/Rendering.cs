@@ -161,8 +161,8 @@ namespace UnityEngine
         {
             bool alpha = format != TextureFormat.RGB24;
             int bpp = alpha ? 4 : 3;
-            var raw = new MemoryStream();
-            using (var z = new ZLibStream(raw, CompressionLevel.Fastest, true))
+            var compressed = new MemoryStream();
+            using (var z = new ZLibStream(compressed, CompressionLevel.Fastest, true))
             {
                 var row = new byte[1 + _width * bpp];
                 for (int y = _height - 1; y >= 0; y--)
@@ -187,7 +187,7 @@ namespace UnityEngine
             header[8] = 8;
             header[9] = (byte)(alpha ? 6 : 2);
             Chunk(png, "IHDR", header);
-            Chunk(png, "IDAT", raw.ToArray());
+            Chunk(png, "IDAT", compressed.ToArray());
             Chunk(png, "IEND", new byte[0]);
             return png.ToArray();
         }

@@ -16,7 +16,7 @@ namespace UnityEngine
         public static float unscaledTime { get { return (float)_unscaledTime; } }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 1f / 60f;
+        public static float fixedDeltaTime { get; set; } = EngineHost.FrameSeconds;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
@@ -34,7 +34,7 @@ namespace UnityEngine
             _time = _unscaledTime = 0;
             _fixedPending = 0f;
             deltaTime = unscaledDeltaTime = 0f;
-            fixedDeltaTime = 1f / 60f;
+            fixedDeltaTime = EngineHost.FrameSeconds;
             timeScale = 1f;
             frameCount = 0;
         }

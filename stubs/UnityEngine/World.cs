@@ -362,7 +362,7 @@ namespace UnityEngine.StandIn
                 }
                 else if (y is Coroutine other)
                 {
-                    co._wait = Coroutine.Wait.Other;
+                    co._wait = Coroutine.Wait.OtherCoroutine;
                     co._awaited = other;
                 }
                 else co._wait = Coroutine.Wait.NextFrame;
@@ -376,7 +376,7 @@ namespace UnityEngine.StandIn
             {
                 case Coroutine.Wait.NextFrame: return Time.frameCount >= co._resumeFrame;
                 case Coroutine.Wait.Seconds: return Time.frameCount >= co._resumeFrame && Time._time + 1e-6 >= co._until;
-                case Coroutine.Wait.Other: return co._awaited._done;
+                case Coroutine.Wait.OtherCoroutine: return co._awaited._done;
                 default: return false;
             }
         }
