@@ -146,8 +146,7 @@ namespace DG.Tweening
 
         void Step(int k, float inner)
         {
-            float d = Duration;
-            Render(loopType == LoopType.Yoyo && (k & 1) == 1 ? d - inner : inner);
+            Render(loopType == LoopType.Yoyo && (k & 1) == 1 ? Duration - inner : inner);
         }
 
         /// <summary>Rewinds an owned tween to its start state (used when its sequence restarts a loop).</summary>
