@@ -58,7 +58,7 @@ namespace Start
     {
         public Scene Scene { get; private set; }
 
-        /// <summary>The dot under a finger kept down after a drag ... hold, until the next command.</summary>
+        /// <summary>The dot where a drag ... hold put its finger down; the finger stays down until the next command.</summary>
         private GridItem held;
 
         /// <summary>The dots that the help system's hint pulsed since the last screen.</summary>
@@ -268,9 +268,8 @@ namespace Start
         public string Screen()
         {
             var rm = ResourceManager.Instance;
-            var game = Scene.Game;
             var text = new StringBuilder();
-            text.Append("State: " + game.GetGameState() + "  Mode: " + rm.CurrentGameMode + "  Score: " + rm.CurrentScore +
+            text.Append("State: " + Scene.Game.GetGameState() + "  Mode: " + rm.CurrentGameMode + "  Score: " + rm.CurrentScore +
                         "  Best: " + rm.BestScore + "  Stars: " + rm.Stars);
             if (rm.CurrentGameMode == GameMode.moves30 || rm.CurrentGameMode == GameMode.moves60)
                 text.Append("  Moves: " + rm.CountMoves);
