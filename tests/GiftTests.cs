@@ -7,7 +7,7 @@ namespace Tests
 {
     public class GiftTests
     {
-        private static string Menu(params (string, object)[] extra)
+        private static string MenuPrefs(params (string, object)[] extra)
         {
             var values = new System.Collections.Generic.List<(string, object)> { ("IsFinishedGame", 1), ("Gift_NextTime", "0"), ("Stars", 1) };
             values.AddRange(extra);
@@ -17,7 +17,7 @@ namespace Tests
         [Fact]
         public void OpenDoubleAndCollectTheGiftThenItCountsDown()
         {
-            var prefs = Menu();
+            var prefs = MenuPrefs();
             var host = Play.Launch(prefs);
             Assert.Contains("[Menu] LINES 2K | Remove ads | $0.99 | New | Gift", host.Screen());
             host.Run("tap TopLeft");
@@ -58,7 +58,7 @@ namespace Tests
         [Fact]
         public void DeveloperResetMakesTheGiftAvailableAgain()
         {
-            var host = Play.Launch(Menu(("Gift_NextTime", (Helpers.GetCurrentUnixTimestamp() + 600).ToString())));
+            var host = Play.Launch(MenuPrefs(("Gift_NextTime", (Helpers.GetCurrentUnixTimestamp() + 600).ToString())));
             Assert.False(ResourceManager.Instance.Gift.IsAvailable);
             Play.Developer(host, "DevResetGift");
             Assert.True(ResourceManager.Instance.Gift.IsAvailable);
@@ -68,7 +68,7 @@ namespace Tests
         [Fact]
         public void UsePaysOnceAndOnlyAnAvailableGift()
         {
-            Play.Launch(Menu());
+            Play.Launch(MenuPrefs());
             var gift = ResourceManager.Instance.Gift;
             gift.Use();
             gift.Use();

@@ -16,8 +16,7 @@ namespace Tests
     {
         public static string NewPrefs()
         {
-            var path = Path.Combine(Path.GetTempPath(), "lines2k-test-" + System.Guid.NewGuid() + ".prefs");
-            return path;
+            return Path.Combine(Path.GetTempPath(), "lines2k-test-" + System.Guid.NewGuid() + ".prefs");
         }
 
         public static Host Launch(string prefs = null)

@@ -43,7 +43,7 @@ namespace Tests
         [Fact]
         public void UndoIsNotOfferedWithoutAnEarlierBoard()
         {
-            // The revive's shuffle clears the undo history; one more move leaves a single board.
+            // The revive's shuffle clears the undo history and saves the shuffled board alone; a tap then finds no move.
             var host = Play.Continue(Play.SavedGame(DeadAfterMerge, "m3x3"));
             host.Run("drag 0,0 1,0");
             host.Run("wait 3");
